@@ -62,6 +62,14 @@ public class ClassicGameMode : GameMode {
     }
 
     /**
+     * @brief Getter for the gates passed this run
+     * @return The gate count
+     */
+    public int GateCount {
+        get { return m_levelController.GateCount; }
+    }
+
+    /**
      * @brief Getter for if the game is currently being played.
      * @return Is the game being played.
      */

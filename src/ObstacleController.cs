@@ -36,15 +36,15 @@ public class ObstacleController: MonoBehaviour
             return m_activeLayouts;
         }
     }
-    public int Difficulty
+    public OBSTACLE_DIFFICULTY Difficulty
     {
         get
         {
-            return m_difficulty;
+            return (OBSTACLE_DIFFICULTY)m_difficulty;
         }
         set
         {
-            m_difficulty = value;
+            m_difficulty = (int)value;
         }
     }
 

@@ -7,6 +7,10 @@ using System.Collections.Generic;
 public abstract class TrackSection : MonoBehaviour
 {
 	/// <summary>
+	/// The four kinds of section: full width, half width, splitting and converging.
+	/// </summary>
+	public enum TYPE { FULL, HALF, SPLIT, CONVERGE, NUM_TYPES }
+	/// <summary>
 	/// These values should be set to the widths of the section in the
 	/// Unity Editor.
 	/// </summary>

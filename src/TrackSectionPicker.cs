@@ -69,7 +69,7 @@ public class TrackSectionPicker : MonoBehaviour
 	/// Reference to the current level difficulty.
 	/// </summary>
 	/// <returns>The current level difficulty.</returns>
-	public int Difficulty { get { return m_difficulty; } set { m_difficulty = value; } }
+	public TRACK_PICKER_DIFFICULTY Difficulty { get { return (TRACK_PICKER_DIFFICULTY)m_difficulty; } set { m_difficulty = (int)value; } }
 
 	public void Initialise(TrackSectionsData trackSectionsData, TrackSectionSequencesData trackSectionSequencesData)
 	{

@@ -129,7 +129,7 @@ public class TrackSectionSequencesData : MonoBehaviour
 	private float DetermineSequenceChooseProbability(TrackSectionSequence sequence, CircularBuffer<TrackSectionSequence> recents, float difficulty)
 	{
         // more likely for longer sequences and fewer recent sequences
-		var probability = sequence.Length;
+		float probability = sequence.Length;
         // Only the last 5 choices are remembered (FIFO). Example: lengths 4 and 8 with the 8
         // recent give weights 4 and 2, so 2/3 vs 1/3.
         probability *= recents.Contains(sequence) ? 0.25f : 1f;		
