@@ -22,6 +22,20 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        if (!Start(args))
+            return 2;
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            if (!RunCommand(line))
+                break;
+        }
+        return 0;
+    }
+
+    /// <summary>Sets the device facts from the options, builds the content and loads the first level.</summary>
+    public static bool Start(string[] args)
+    {
         string preview = null;
         EngineHost.PersistentDataPath = Path.GetFullPath("data");
         for (int i = 0; i < args.Length; ++i)
@@ -37,7 +51,7 @@ public static class Program
                 case "--language": m_language = args[++i]; break;
                 case "--soak": m_soak = true; break;
                 case "--preview": preview = args[++i]; break;
-                default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+                default: Console.Error.WriteLine("unknown option " + args[i]); return false;
             }
         }
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
@@ -53,18 +67,17 @@ public static class Program
         }
         else
             EngineHost.LoadLevel(0);
+        return true;
+    }
 
-        string line;
-        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
-        {
-            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
-                continue;
-            Console.WriteLine("> " + line.Trim());
-            if (!RunCommand(words))
-                break;
-        }
-        return 0;
+    /// <summary>Runs one command line; false when it asks to quit.</summary>
+    public static bool RunCommand(string line)
+    {
+        string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return true;
+        Console.WriteLine("> " + line.Trim());
+        return RunCommand(words);
     }
 
     private static bool RunCommand(string[] words)
@@ -139,9 +152,10 @@ public static class Program
         ObstacleController obstacles = main.GetComponent<ObstacleController>();
         TrackSectionSequence sequence = track.CurrentSequence;
         Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
-            "  view: offset {0:0.00}, speed {1:0.0}, sequence {2}, obstacles {3}",
+            "  view: offset {0:0.00}, speed {1:0.0}, sequence {2}, obstacles {3}, hue {4:0}",
             track.CurrentPlayerOffset, mainController.PlayerController.Speed.Current,
-            sequence == null ? "none" : sequence.PreClonedName(), obstacles.ObstaclesData.AquiredObstacles.Count));
+            sequence == null ? "none" : sequence.PreClonedName(), obstacles.ObstaclesData.AquiredObstacles.Count,
+            mainController.ColourController.Hue));
     }
 
     private static void BuildLoaderScene()

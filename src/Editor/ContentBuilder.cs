@@ -53,7 +53,6 @@ public static class ContentBuilder
 
 	private static Material m_trackMaterial;
 	private static Material m_obstacleMaterial;
-	private static GameObject m_trackTile;
 	private static float m_sectionLength;
 	private static Dictionary<string, TrackSection> m_sections;
 
@@ -83,10 +82,19 @@ public static class ContentBuilder
 	/// </summary>
 	public static void OpenLayoutPreview(string layoutName)
 	{
-		var layout = (Resources.Load(LAYOUTS_PATH + layoutName) as GameObject).GetComponent<ObstacleLayout>();
+		var template = Resources.Load(LAYOUTS_PATH + layoutName) as GameObject;
+		if (template == null)
+		{
+			Debug.LogError("ContentBuilder::OpenLayoutPreview - no obstacle layout " + layoutName);
+			return;
+		}
+
+		ObstacleLayout layout = template.GetComponent<ObstacleLayout>();
 		TileController tileController = new GameObject("TileController").AddComponent<TileController>();
 		EditorTrackSection section = OpenEditorSection(layout.HalfWidth ? HALF_LEFT : FULL);
 		var obstacleTile = Resources.Load("ObstacleTile") as GameObject;
+		// The entries show the section when they start; an empty layout shows it here.
+		section.Show();
 
 		foreach (ObstacleLayoutEntry entry in layout.Entries)
 		{
@@ -122,12 +130,12 @@ public static class ContentBuilder
 	private static void BuildTiles()
 	{
 		// Track tiles are render tiles; obstacle tiles are the physics tiles that fly at explosions.
-		m_trackTile = SavePrefab(CreateTile("TrackTile", m_trackMaterial), "TrackTile");
+		GameObject trackTile = SavePrefab(CreateTile("TrackTile", m_trackMaterial), "TrackTile");
 		GameObject obstacleTile = CreateTile("ObstacleTile", m_obstacleMaterial);
 		obstacleTile.AddComponent<Rigidbody>();
 		SavePrefab(obstacleTile, "ObstacleTile");
 
-		m_sectionLength = TrackData.CalculateTrackSectionLength(m_trackTile);
+		m_sectionLength = TrackData.CalculateTrackSectionLength(trackTile);
 	}
 
 	private static GameObject CreateTile(string name, Material material)
@@ -522,8 +530,9 @@ public static class ContentBuilder
 		// The opening, the gates and Rush's lead-in carry no obstacles.
 		BuildLayoutSequence(EMPTY, false, 0, new string[] { "First", "InterLevel", "InterLevelRush", "Straight" }, EMPTY);
 
-		BuildLayoutSequence("FullEasy", false, 0, null, "FullCentre", EMPTY, "FullEdges");
-		BuildLayoutSequence("FullWalls", false, 0, null, "FullWallLeft", "FullCentre", "FullWallRight");
+		// The easiest leaves the middle lanes, where a run starts, open.
+		BuildLayoutSequence("FullEasy", false, 0, null, "FullEdges", EMPTY, "FullEdges");
+		BuildLayoutSequence("FullWalls", false, 1, null, "FullWallLeft", "FullCentre", "FullWallRight");
 		BuildLayoutSequence("FullMedium", false, 1, null, "FullSlalom", "FullEdges", "FullMover");
 		// The tall and the bridge obstacles have small pools: each comes at most once in three
 		// sections.
