@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Game Center back end; achievements and sign-out do nothing, and only scores and leaderboard
-/// screens are handled.
+/// Game Center back end; sign-out does nothing, as Game Center has none in the game.
 /// </summary>
 public class GameServices_iOS : IGameServices
 {	
@@ -40,7 +39,10 @@ public class GameServices_iOS : IGameServices
 	
 	public void ShowAchievements()
 	{
-		
+		if(GameCenterManager.IsInitialized)
+		{
+			GameCenterManager.ShowAchievements();
+		}
 	}
 	
 	public void SubmitScore(int score, string leaderboardId)
@@ -61,12 +63,16 @@ public class GameServices_iOS : IGameServices
 	
 	public void SubmitAchievement(string id, double increment, double value, double target, double submitMultiplier)
 	{
-		
+		// Game Center keeps absolute progress as a percentage, as GameCircle does.
+		SubmitAchievement(id, value, target);
 	}
 	
 	public void SubmitAchievement(string id, double value, double target)
 	{
-		
+		if(GameCenterManager.IsInitialized)
+		{
+			GameCenterManager.SubmitAchievement((float)(value / target) * 100f, id);
+		}
 	}
 	
 	public void SignIn()

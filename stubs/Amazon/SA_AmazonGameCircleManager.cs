@@ -41,7 +41,6 @@ public class SA_AmazonGameCircleManager
 {
 	private static SA_AmazonGameCircleManager s_instance;
 	private static readonly ServiceAccount s_account = new ServiceAccount("[GameCircle]", 0);
-	private static readonly Dictionary<string, float> s_progress = new Dictionary<string, float>();
 
 	public static SA_AmazonGameCircleManager instance
 	{
@@ -90,8 +89,7 @@ public class SA_AmazonGameCircleManager
 	/// <summary>Records progress in percent; the service keeps the highest, up to 100.</summary>
 	public void UpdateAchievementProgress(string achievementId, float progress)
 	{
-		if(!IsInitialized || !IsSetUp(achievementId)) return;
-		s_progress[achievementId] = Math.Max(GetProgress(achievementId), Math.Min(100f, progress));
+		if(IsInitialized) s_account.SubmitPercent(achievementId, progress);
 	}
 
 	/// <summary>Reports every achievement set up for the game with the player's progress.</summary>
@@ -100,7 +98,7 @@ public class SA_AmazonGameCircleManager
 		List<SA_GCAchievement> list = new List<SA_GCAchievement>();
 		if(IsInitialized)
 		{
-			foreach(KeyValuePair<string, int> setup in ServiceAccount.ACHIEVEMENTS) list.Add(new SA_GCAchievement { Id = setup.Key, Progress = GetProgress(setup.Key) });
+			foreach(KeyValuePair<string, int> setup in ServiceAccount.ACHIEVEMENTS) list.Add(new SA_GCAchievement { Id = setup.Key, Progress = s_account.GetPercent(setup.Key) });
 		}
 		AMN_RequestAchievementsResult result = new AMN_RequestAchievementsResult { isSuccess = IsInitialized, AchievementList = list };
 		ServiceAccount.Answer(() => OnRequestAchievementsReceived(result));
@@ -114,28 +112,7 @@ public class SA_AmazonGameCircleManager
 
 	public void ShowAchievementsOverlay()
 	{
-		if(!IsInitialized)
-		{
-			s_account.Print("not signed in");
-			return;
-		}
-		s_account.Print("achievements");
-		foreach(KeyValuePair<string, int> setup in ServiceAccount.ACHIEVEMENTS)
-		{
-			float progress = GetProgress(setup.Key);
-			s_account.Print("  " + setup.Key + ": " + progress.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) + "%" + (progress >= 100f ? ", unlocked" : ""));
-		}
-	}
-
-	private static float GetProgress(string id)
-	{
-		float progress;
-		return s_progress.TryGetValue(id, out progress) ? progress : 0f;
-	}
-
-	private static bool IsSetUp(string id)
-	{
-		foreach(KeyValuePair<string, int> setup in ServiceAccount.ACHIEVEMENTS) if(setup.Key == id) return true;
-		return false;
+		if(IsInitialized) s_account.ShowPercentAchievements();
+		else s_account.Print("not signed in");
 	}
 }

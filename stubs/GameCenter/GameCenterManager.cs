@@ -1,8 +1,8 @@
 // Stand-in for Stan's Assets "iOS Native" GameCenterManager (Game Center sign-in and
-// leaderboards) with ISN_Result. init() signs in at once unless GameServicesDevice.SignInRefused;
+// leaderboards, achievements) with ISN_Result. init() signs in at once unless GameServicesDevice.SignInRefused;
 // IsInitialized is true only while signed in (the game reads it as its signed-in test). Scores
 // (best kept; a double is sent as hundredths, as the plugin does) live in memory while the program
-// runs; answers arrive through the events (see ServiceAccount.Answer). The Show calls print the
+// runs, with achievement progress in percent; answers arrive through the events (see ServiceAccount.Answer). The Show calls print the
 // service's screen as "[Game Center] ..." lines.
 using System;
 
@@ -43,6 +43,17 @@ public class GameCenterManager
 	public static void ReportScore(double score, string leaderboardId)
 	{
 		ReportScore((long)Math.Round(score * 100), leaderboardId);
+	}
+
+	public static void SubmitAchievement(float percent, string achievementId)
+	{
+		if(IsInitialized) s_account.SubmitPercent(achievementId, percent);
+	}
+
+	public static void ShowAchievements()
+	{
+		if(IsInitialized) s_account.ShowPercentAchievements();
+		else s_account.Print("not signed in");
 	}
 
 	public static void ShowLeaderboards()

@@ -26,6 +26,7 @@ internal class ServiceAccount
 	private readonly string m_name;
 	private readonly int m_timeDecimals;
 	private readonly Dictionary<string, long> m_best = new Dictionary<string, long>();
+	private readonly Dictionary<string, float> m_percent = new Dictionary<string, float>();
 
 	/// <summary>timeDecimals: decimal places of the time board's stored scores (2 = hundredths).</summary>
 	public ServiceAccount(string name, int timeDecimals)
@@ -78,6 +79,32 @@ internal class ServiceAccount
 			if(onlyId != null && id != onlyId) continue;
 			long score;
 			Print("  " + id + ": " + (TryGetBest(id, out score) ? Format(id, score) : "no score"));
+		}
+	}
+
+	/// <summary>Records achievement progress in percent (GameCircle, Game Center), keeping the highest.</summary>
+	public void SubmitPercent(string id, float percent)
+	{
+		foreach(KeyValuePair<string, int> setup in ACHIEVEMENTS)
+		{
+			if(setup.Key == id) m_percent[id] = Math.Max(GetPercent(id), Math.Min(100f, percent));
+		}
+	}
+
+	public float GetPercent(string id)
+	{
+		float percent;
+		return m_percent.TryGetValue(id, out percent) ? percent : 0f;
+	}
+
+	/// <summary>Prints the achievements screen of a service that keeps progress in percent.</summary>
+	public void ShowPercentAchievements()
+	{
+		Print("achievements");
+		foreach(KeyValuePair<string, int> setup in ACHIEVEMENTS)
+		{
+			float percent = GetPercent(setup.Key);
+			Print("  " + setup.Key + ": " + percent.ToString("0.#", CultureInfo.InvariantCulture) + "%" + (percent >= 100f ? ", unlocked" : ""));
 		}
 	}
 
