@@ -72,7 +72,7 @@ public class GameServices_GooglePlay : IGameServices
 	{
 		if(GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED)
 		{		
-			// Floats go up as hundredths, so 12.345 becomes 1235; OnLeaderBoardsLoaded divides by
+			// Floats go up as hundredths, so 12.346 becomes 1235; OnLeaderBoardsLoaded divides by
 			// 100 to reverse it.
 			SA_Singleton<GooglePlayManager>.instance.SubmitScoreById(leaderboardId, Mathf.RoundToInt(score * 100f));
 		}
