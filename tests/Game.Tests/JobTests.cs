@@ -139,7 +139,7 @@ public class JobTests
     [Theory]
     [InlineData("", "[Google Play]", "gates_100: {0}/100 steps")]
     [InlineData("--device|Amazon Fire", "[GameCircle]", "gates_100: {0}%")]
-    [InlineData("--platform|ios", "[Game Center]", null)]
+    [InlineData("--platform|ios", "[Game Center]", "gates_100: {0}%")]
     public void Game_services_sign_in_sync_a_run_show_their_screens_and_sign_in_again_next_start(string options, string service, string achievement)
     {
         string[] args = options.Split('|', StringSplitOptions.RemoveEmptyEntries);
@@ -152,8 +152,8 @@ public class JobTests
             Assert.True(gates >= 1, s[1]);
             Assert.Contains(service + " leaderboards", After(output, "click Leaderboards"));
             Assert.Contains(service + "   rush_gates: " + gates, After(output, "click Leaderboards"));
-            if (achievement != null)
-                Assert.Contains(service + "   " + string.Format(achievement, gates), After(output, "click Achievements"));
+            Assert.Contains(service + " achievements", After(output, "click Achievements"));
+            Assert.Contains(service + "   " + string.Format(achievement, gates), After(output, "click Achievements"));
 
             // Signed in last time: signs in by itself; the fresh service gets the best from game data.
             output = host.Run(LOAD + "screen|click Leaderboards", args);
