@@ -101,8 +101,8 @@ public class GameServices_Amazon : IGameServices
 	}
 	
 	/// <summary>
-	/// The request is stored first so OnInitializeResult and OnSubmitLeaderboardReceived can replay
-	/// it after Connect.
+	/// The request is stored first so it can be replayed after Connect: by OnSubmitLeaderboardReceived
+	/// on the first connection, once the scores are up, and by OnInitializeResult on later ones.
 	/// </summary>
 	private void _Show(string leaderboard)
 	{
@@ -153,6 +153,10 @@ public class GameServices_Amazon : IGameServices
 				}
 				
 				m_firstConnection = true;
+			}
+			else
+			{
+				_ShowLeaderboard(m_leaderboardToShow);
 			}
 			
 			if(m_showAchievements)

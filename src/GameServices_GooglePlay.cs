@@ -168,6 +168,11 @@ public class GameServices_GooglePlay : IGameServices
 			
 			m_previouslyConnectedThisSession = true;
 		}
+		else
+		{
+			// Later connections submit nothing, so a request held by _Show is shown here.
+			_ShowLeaderboard(m_leaderboardToShow);
+		}
 		
 		if(m_onSignInSuceeded != null) m_onSignInSuceeded();
 	}

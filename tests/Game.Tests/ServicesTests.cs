@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -37,7 +38,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void GooglePlayKeepsTimesInHundredthsAndAchievementsInWholeSteps()
+    public void GooglePlayKeepsTimesInHundredthsAndAchievementsInWholeStepsAndShowsAHeldBoardOnce()
     {
         GameServices_GooglePlay services = new GameServices_GooglePlay();
         Game game = new Game(services, 12.346f, 30, 100, 1);
@@ -54,11 +55,11 @@ public class ServicesTests : IDisposable
         Game behind = new Game(new GameServices_GooglePlay(), 0f, 10, 100, 1);
         Assert.Equal(30, behind.RaisedGates, 3);
         Assert.Equal(12.35f, behind.ServiceTime, 4);
-        services.SignOut();
+        ShowsABoardAskedForWhileSignedOutOnce(services, "Google Play");
     }
 
     [Fact]
-    public void AmazonKeepsTimesInWholeSecondsAndAchievementsAsPercentages()
+    public void AmazonKeepsTimesInWholeSecondsAndAchievementsAsPercentagesAndShowsAHeldBoardOnce()
     {
         GameServices_Amazon services = new GameServices_Amazon();
         Game game = new Game(services, 12.6f, 30, 50, 1);
@@ -75,6 +76,21 @@ public class ServicesTests : IDisposable
         Game behind = new Game(second, 0f, 10, 50, 1);
         second.SignIn();
         Assert.Equal(30, behind.RaisedGates, 3);
+        ShowsABoardAskedForWhileSignedOutOnce(services, "GameCircle");
+    }
+
+    // After an earlier sign-in, a board asked for while signed out shows as the connection comes
+    // up, and not again at the next best.
+    static void ShowsABoardAskedForWhileSignedOutOnce(IGameServices services, string service)
+    {
+        services.SignOut();
+        using (Capture capture = new Capture())
+        {
+            services.ShowAllLeaderboards();
+            Assert.Contains("[" + service + "] leaderboards", capture.Text);
+            services.SubmitScore(20f, "classic_time");
+            Assert.Single(Regex.Matches(capture.Text, "leaderboards"));
+        }
         services.SignOut();
     }
 
