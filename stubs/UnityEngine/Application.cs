@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static float s_delta = -1f, s_unscaledDelta;
         static float s_timeScale = 1f;
 
-        /// <summary>timeScale / frames a second; fixed for the frame once it has started.</summary>
+        /// <summary>timeScale / frames a second, a frame at most a third of a second; fixed for the frame once it has started.</summary>
         public static float deltaTime { get { return s_delta >= 0f ? s_delta : s_timeScale * FrameLength(); } }
         public static float unscaledDeltaTime { get { return s_delta >= 0f ? s_unscaledDelta : FrameLength(); } }
         public static float time { get { return (float)s_time; } }
@@ -44,7 +44,8 @@ namespace UnityEngine
         {
             int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
             if (EngineHost.DeviceMaxFrameRate > 0 && fps > EngineHost.DeviceMaxFrameRate) fps = EngineHost.DeviceMaxFrameRate;
-            return 1f / fps;
+            // As Unity's Time.maximumDeltaTime (a third of a second): a slower device runs slower than real time.
+            return Math.Min(1f / fps, 1f / 3f);
         }
 
         internal static void BeginFrame()
