@@ -136,8 +136,9 @@ public class Obstacle: MonoBehaviour
     private void KillMove()
     {
         // Every tile here is assumed to be a RenderTile; any other type makes the cast null and
-        // this throws.
-        m_tiles.ForEach(tile => (tile as RenderTile).StopMovement());
+        // this throws. A copy is walked: completing the last tile's move can finish the transition,
+        // which releases the tiles.
+        m_tiles.ToList().ForEach(tile => (tile as RenderTile).StopMovement());
 
         // While spawning the side coverings, we also need to kill that tween.
         foreach (var transition in m_transitions)

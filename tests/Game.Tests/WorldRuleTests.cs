@@ -204,7 +204,7 @@ public class WorldRuleTests : IClassFixture<World>
     }
 
     [Fact]
-    public void ObstacleSpawnsAfterItsScaledDelayInTrackTimeAndIsReleasedAtTheEnd()
+    public void ObstacleSpawnsAfterItsScaledDelayInTrackTimeAndIsReleasedAtTheEndEvenWhileItsLastTileFliesIn()
     {
         // Half up to speed: the delay runs at half the rate.
         SpeedController speed = new SpeedController();
@@ -226,6 +226,11 @@ public class WorldRuleTests : IClassFixture<World>
             entry.UpdateEntry();
         Obstacle obstacle = Assert.Single(entry.Spawned);
         Assert.Contains(obstacle, w.Obstacles.ObstaclesData.AquiredObstacles);
+        // Ended while its last tile still flies in (tweens run only in frames): completing that
+        // tile's move finishes the spawn.
+        for (int i = 0; i < 60 && obstacle.Tiles.Count < obstacle.TileLocations.Count; ++i)
+            obstacle.UpdateObstacle(Time.deltaTime);
+        Assert.Equal(obstacle.TileLocations.Count, obstacle.Tiles.Count);
 
         entry.End();
         Assert.Empty(entry.Spawned);
