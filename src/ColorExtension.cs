@@ -48,9 +48,9 @@ public static class ColorExtension
     {
         float hue = 0f;
 
-        // Pure white skips the branches; any grey with equal channels still enters the first
-        // branch and divides 0 by 0, which in float gives NaN.
-        if(colour.r != 1 || colour.b != 1 || colour.g != 1)
+        // White, black and every grey (equal channels) skip the branches and keep hue 0; the
+        // branches would divide 0 by 0.
+        if(colour.r != colour.g || colour.g != colour.b)
         {
             if(colour.r >= colour.g && colour.g >= colour.b)
             {

@@ -46,12 +46,10 @@ public class GameServicesController : MonoBehaviour
             new Leaderboard<int>(RUSH_GATES_LEADERBOARD, () => m_stats.BestRushGates, m_stats.SetBestRushGatesIfGreater, m_services.SubmitScore, h => m_stats.OnBestRushGatesChanged += h),
         };
 
-        // The achievement hands in its Submit(increment, value) as the change handler, so the stats'
-        // old and new totals are passed on as the increment and the new total.
         AchievementBase[] achievements = new AchievementBase[]
         {
             new IncrementalAchievement(GATES_ACHIEVEMENT, GATES_ACHIEVEMENT_TARGET, () => m_stats.TotalGates, m_stats.SetTotalGates, m_services.SubmitAchievement,
-                h => m_stats.OnTotalGatesChanged += (oldValue, newValue) => h(newValue - oldValue, newValue), 1),
+                h => m_stats.OnTotalGatesChanged += h, 1),
         };
 
         m_stats.OnBestClassicTimeChanged += (oldValue, newValue) => SubmitClassicMinute();

@@ -23,9 +23,9 @@ public class IncrementalAchievement : AchievementBase
 		this.m_submitAchievement = submitAchievement;
 		m_submitMultiplier = submitMultiplier;
 		
-		// Every change of the game value is sent through Submit, so the submit delegate must be
-		// ready before the game value first changes.
-		attachToValueChanged(Submit);
+		// Every change of the game value is sent through Submit as its difference and new value,
+		// so the submit delegate must be ready before the game value first changes.
+		attachToValueChanged((oldValue, newValue) => Submit(newValue - oldValue, newValue));
 	}
 	
 	public override void Refresh(float servicePercentageComplete)

@@ -31,16 +31,16 @@ public class TileController : MonoBehaviour
     /////////////////////////////////
     private void Awake()
     {
-        // The caches are built only when no "TileCache" root exists yet. If one is found, the
-        // three cache fields stay null here.
+        // The caches are built under the "TileCache" root, which is made only when none exists yet
+        // (one may be left over from an edit-mode run).
         GameObject cache = GameObject.Find("TileCache");
         if (cache == null)
         {
             cache = new GameObject("TileCache");
-            m_renderTileCache = CreateRenderTileCache(cache);
-            m_physicsTileCache = CreatePhysicsTileCache(cache);
-            m_simplePhysicsTileCache = CreateSimplePhysicsTileCache(cache);
         }
+        m_renderTileCache = CreateRenderTileCache(cache);
+        m_physicsTileCache = CreatePhysicsTileCache(cache);
+        m_simplePhysicsTileCache = CreateSimplePhysicsTileCache(cache);
     }
     /////////////////////////////////
     #endregion

@@ -104,6 +104,10 @@ public class PlainRuleTests : IDisposable
         Assert.Equal(180f, dark.H, 3);
         Assert.Equal(0.5f, dark.S, 2);
         Assert.Equal(0.4f, dark.V, 2);
+        // A grey has no hue: 0, and it stays the same grey.
+        Color grey = new Color(0.4f, 0.4f, 0.4f, 1f);
+        Assert.Equal(0f, grey.GetHue());
+        AssertColour(grey, grey.ModifyHue(30f));
     }
 
     [Fact]
@@ -166,6 +170,16 @@ public class PlainRuleTests : IDisposable
     }
 
     [Fact]
+    public void TileControllerBuildsItsPoolsUnderATileCacheLeftOverFromAnEditModeRun()
+    {
+        ContentBuilder.BuildAll();
+        GameObject leftOver = new GameObject("TileCache");
+        new GameObject("Main").AddComponent<TileController>();
+        Assert.Same(leftOver, GameObject.Find("TileCache"));
+        Assert.Equal(TileController.RENDER_TILE_CACHE_SIZE, Scene.Children("TileCache", "RenderTile(Clone)"));
+    }
+
+    [Fact]
     public void LeaderboardSubmitsTheGamesScoreOnChangeAndHandsTheServicesToTheGame()
     {
         int best = 7, given = -1;
@@ -182,9 +196,10 @@ public class PlainRuleTests : IDisposable
     public void IncrementalAchievementCatchesUpWhicheverSideIsBehind()
     {
         double value = 20, set = -1;
+        Action<double, double> changed = null;
         List<string> submitted = new List<string>();
         IncrementalAchievement achievement = new IncrementalAchievement("gates_100", 50, () => value, v => set = v,
-            (id, increment, total, target, multiplier) => submitted.Add(string.Join(" ", Math.Round(increment, 3), total, target, multiplier)), h => { }, 10);
+            (id, increment, total, target, multiplier) => submitted.Add(string.Join(" ", Math.Round(increment, 3), total, target, multiplier)), h => changed = h, 10);
 
         // As fractions: the service's 0.6 of 50 raises the game's 20; the game's 30 against 0.4 sends 10 more.
         achievement.Refresh(0.6f);
@@ -197,6 +212,8 @@ public class PlainRuleTests : IDisposable
         Assert.Equal(30, set, 3);
         value = 40;
         achievement.Refresh(300);
-        Assert.Equal(new[] { "10 30 50 10", "10 40 50 10" }, submitted);
+        // A change of the game's value from 40 to 43 sends the 3 gained.
+        changed(40, 43);
+        Assert.Equal(new[] { "10 30 50 10", "10 40 50 10", "3 43 50 10" }, submitted);
     }
 }
