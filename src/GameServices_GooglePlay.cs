@@ -186,6 +186,8 @@ public class GameServices_GooglePlay : IGameServices
 	{
 		GooglePlayConnectionResult result = e.data as GooglePlayConnectionResult;
 		
+		if(GooglePlayConnection.state == GPConnectionState.STATE_DISCONNECTED && m_onSignInFailed != null) m_onSignInFailed();
+		
 		// The dialog is suppressed when the previous result was SIGN_IN_REQUIRED, which covers the
 		// first prompt-driven attempt; the code is stored after the check so it applies to the
 		// next result.
@@ -248,9 +250,10 @@ public class GameServices_GooglePlay : IGameServices
 			
 			if(serviceLeaderboard != null)
 			{
-				// Assumes a loaded board always has a current player score; a null here would
-				// throw.
+				// A board on which the player has no score yet has no current player score.
 				GPScore currentPlayerScore = serviceLeaderboard.GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
+				
+				if(currentPlayerScore == null) continue;
 				
 				if(leaderboard is Leaderboard<int>)
 				{

@@ -30,10 +30,10 @@ public class HardwareBackButton : MonoBehaviour
 	void Update () 
 	{
 
-        // IsPressed is true on every frame the button is held, unlike Escape's GetKeyDown, so
-        // listeners may be called repeatedly while held.
-        if (InputManager.ActiveDevice.GetControl(InputControlType.Back).IsPressed ||
-            InputManager.ActiveDevice.GetControl(InputControlType.Action2).IsPressed ||
+        // WasPressed, like Escape's GetKeyDown, is true only on the frame the button goes down, so
+        // listeners are called once a press however long it is held.
+        if (InputManager.ActiveDevice.GetControl(InputControlType.Back).WasPressed ||
+            InputManager.ActiveDevice.GetControl(InputControlType.Action2).WasPressed ||
             Input.GetKeyDown(KeyCode.Escape))
 		{
 			foreach(var listener in s_listeners)

@@ -27,9 +27,6 @@ public class UIController : MonoBehaviour
     private RushGameOverScreen m_rushGameOverScreen = null;
     private IGameScreen m_currentScreen = null;
 
-    private int m_frame = 0;
-    private int m_lastBackFrame = -2;
-
     public void Initialise(BackgroundGrid uiGrid, MainController main, string testLanguage)
     {
         m_uiGrid = uiGrid;
@@ -104,18 +101,8 @@ public class UIController : MonoBehaviour
         return root.AddComponent<T>();
     }
 
-    void Update()
-    {
-        ++m_frame;
-    }
-
     private bool OnBackPressed()
     {
-        // The back button reports every frame it is held; only the first frame of a press acts.
-        bool held = m_frame - m_lastBackFrame <= 1;
-        m_lastBackFrame = m_frame;
-        if (held)
-            return true;
         return m_currentScreen != null && m_currentScreen.OnBackPressed();
     }
 

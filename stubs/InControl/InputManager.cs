@@ -50,6 +50,9 @@ namespace InControl
         /// <summary>Held state.</summary>
         public bool IsPressed { get { return m_key.HasValue && Input.GetKey(m_key.Value); } }
 
+        /// <summary>True only on the frame the control goes down.</summary>
+        public bool WasPressed { get { return m_key.HasValue && Input.GetKeyDown(m_key.Value); } }
+
         public static implicit operator bool(InputControl control)
         {
             return (object)control != null && control.IsPressed;

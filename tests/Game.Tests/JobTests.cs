@@ -77,7 +77,7 @@ public class JobTests
         using (var host = new HostSession())
         {
             string[] s = Screens(host.Run(LOAD + "click Classic|wait 4|screen|click Pause|wait 2|screen|click Resume|screen|" +
-                "press escape|release escape|wait 2|screen|press escape|release escape|screen"));
+                "press escape|release escape|wait 2|screen|press escape|release escape|screen|hold escape 0.5|screen"));
             float[] times = { Number(Label(s[0], "Time")), Number(Label(s[2], "Time")), Number(Label(s[4], "Time")) };
             Assert.True(times[0] > 1f, s[0]);
             foreach (string paused in new[] { s[1], s[3] })
@@ -88,6 +88,8 @@ public class JobTests
             Assert.Equal("Pause", Buttons(s[2]));
             Assert.InRange(times[1] - times[0], 0f, 0.1f);
             Assert.InRange(times[2] - times[1], 0f, 0.1f);
+            // Held down for many frames, the back button acts once.
+            Assert.Equal("Resume Restart", Buttons(s[5]));
         }
     }
 
@@ -169,6 +171,7 @@ public class JobTests
         {
             string output = host.Run(LOAD + "click SignIn|wait 1|screen", "--signin-refused");
             Assert.Contains("[Google Play] dialog: Sign-in failed", After(output, "click SignIn"));
+            Assert.Contains("Game services sign-in failed", After(output, "click SignIn"));
             Assert.Equal(MAIN_BUTTONS, Buttons(Screens(output)[0]));
         }
     }
