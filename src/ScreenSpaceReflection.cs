@@ -59,11 +59,13 @@ public class ScreenSpaceReflection : ImageEffectBase
 	{
 		Matrix4x4 projectionMatrix = camera.projectionMatrix;
 
-		// Resetting gives the camera's default projection; the current one is restored straight
-		// after so rendering is unaffected.
+		// Resetting gives the camera's default projection; a custom one is restored straight after
+		// so rendering is unaffected, while a default one is left to follow the field of view and
+		// aspect.
 		camera.ResetProjectionMatrix();
 		Matrix4x4 matrix =  camera.projectionMatrix;
-		camera.projectionMatrix = projectionMatrix;
+		if (matrix != projectionMatrix)
+			camera.projectionMatrix = projectionMatrix;
 
 		return TryConvertToDX(matrix);
 	} 

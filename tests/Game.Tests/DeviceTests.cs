@@ -91,6 +91,13 @@ public class DeviceTests : IDisposable
         Assert.Equal(0.05f, (float)values["_RayMarchProp"]);
         Assert.Equal(custom, camera.projectionMatrix);
         Assert.Equal(DepthTextureMode.Depth, camera.depthTextureMode);
+
+        // With no custom projection the camera goes on following its field of view.
+        camera.ResetProjectionMatrix();
+        EngineHost.Step();
+        Matrix4x4 at60 = camera.projectionMatrix;
+        camera.fieldOfView = 90f;
+        Assert.NotEqual(at60, camera.projectionMatrix);
     }
 
     /// <summary>The effect's material (ImageEffectBase keeps it protected) and the values set on it (the stand-in has no getters).</summary>
