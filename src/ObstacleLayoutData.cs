@@ -60,7 +60,11 @@ public class ObstacleLayoutData : MonoBehaviour
         {
             for (int j = 0; j < NUM_LAYOUT_INSTANCES; j++)
             {
-                layouts.Add(CreateLayout(obstacleLayouts[i], obstaclesData, parent, ref highestSingleObstacleCount, ref highestSplitObstacleCount));
+                ObstacleLayout layout = CreateLayout(obstacleLayouts[i], obstaclesData, parent, ref highestSingleObstacleCount, ref highestSplitObstacleCount);
+                if (layout != null)
+                {
+                    layouts.Add(layout);
+                }
             }
         }
 
@@ -80,8 +84,7 @@ public class ObstacleLayoutData : MonoBehaviour
 
     private ObstacleLayout CreateLayout(Object template, ObstaclesData obstaclesData, GameObject parent, ref int highestSingleObstacleCount, ref int highestSplitObstacleCount)
     {
-        // A null result is still added to the list by the caller, so a failed prefab leaves a null
-        // entry in the layout list.
+        // A null result is left out of the layout list by the caller.
         GameObject obj = Instantiate(template) as GameObject;
         if (obj != null) 
         {

@@ -74,12 +74,14 @@ public class ObstacleMoveTransition : ObstacleTransition
 
 		if (m_running)
 		{
-			if (m_timer > 0.0f)
+			// The tiles move on the first frame the timer falls below zero, so a zero delay moves
+			// them on the first update; after that the timer stays below zero.
+			if (m_timer >= 0.0f)
 			{
 				// Counts with Time.deltaTime rather than the delta argument.
 				m_timer -= Time.deltaTime;
 
-				if(m_timer <= 0.0f)
+				if(m_timer < 0.0f)
 				{
 					// All tiles start together when the delay runs out; only the last tile's tween
 					// reports completion.

@@ -26,12 +26,13 @@ public class RenderTile : Tile
 
 	public void StopMovement()
 	{
-		// Complete jumps tweens to the end, so the completion callback still fires.
-		if (m_positionTweener != null)
-			m_positionTweener.Complete();
-
+		// Complete jumps tweens to the end, so the completion callback still fires. Rotation goes
+		// first: the position tween's callback clears both tweeners.
 		if (m_rotationTweener != null)
 			m_rotationTweener.Complete();
+
+		if (m_positionTweener != null)
+			m_positionTweener.Complete();
 
 	}
 

@@ -188,7 +188,7 @@ public class SplitTrackSection : TrackSection
 	{
         if (m_converging)
         {
-            OrientateConvergingTo(targetPosition, targetRotation, (Random.Range(0, 1) == 0));
+            OrientateConvergingTo(targetPosition, targetRotation, (Random.Range(0, 2) == 0));
         }
         else
         {
@@ -214,11 +214,11 @@ public class SplitTrackSection : TrackSection
 
             // second rotate to align Z's correctly
             transform.rotation = targetRotation;
-            // The branch start's local angles are undone from the target rotation, in the order X,
-            // Z, Y. This makes that branch start line up with the target.
+            // The branch start's local angles are undone from the target rotation, in the order Z,
+            // X, Y (the reverse of Euler's Y, X, Z). This makes that branch start line up with the target.
             Vector3 localRotation = attachedSpline.ControlPoints[0].transform.localRotation.eulerAngles;
-            transform.Rotate(new Vector3(-localRotation.x, 0, 0), Space.Self);
             transform.Rotate(new Vector3(0, 0, -localRotation.z), Space.Self);
+            transform.Rotate(new Vector3(-localRotation.x, 0, 0), Space.Self);
 
             // first rotate to align Y's correctly
             transform.Rotate(new Vector3(0, - localRotation.y, 0), Space.Self);

@@ -40,7 +40,7 @@ public class TrackSectionSequenceEntry : MonoBehaviour {
 	{
 		var entries = new List<TrackSectionSequenceEntry>();
 		// Left and right lists may differ in length; the longer count sets how many entries a
-		// split route produces.
+		// split route produces, and the shorter list repeats its last section.
 		var maxNumSections = Mathf.Max(leftSections.Count, rightSections.Count);
 		var isSplitSection = false;
 		var objNameIdx = 0;
@@ -56,10 +56,10 @@ public class TrackSectionSequenceEntry : MonoBehaviour {
 				for (int idx = 1; idx < (maxNumSections - 1); ++idx)
 				{
 					var entry = CreateEntry(parent, entries, ref objNameIdx);
-					entry.Setup(leftSections[idx].gameObject.PreClonedName(), rightSections[idx].gameObject.PreClonedName());
+					entry.Setup(leftSections[Mathf.Min(idx, leftSections.Count - 1)].gameObject.PreClonedName(), rightSections[Mathf.Min(idx, rightSections.Count - 1)].gameObject.PreClonedName());
 				}
 				var currEntry = CreateEntry(parent, entries, ref objNameIdx);
-				currEntry.Setup(section.gameObject.PreClonedName(), leftSections[maxNumSections - 1].gameObject.PreClonedName(), rightSections[maxNumSections - 1].gameObject.PreClonedName(), false);
+				currEntry.Setup(section.gameObject.PreClonedName(), leftSections[leftSections.Count - 1].gameObject.PreClonedName(), rightSections[rightSections.Count - 1].gameObject.PreClonedName(), false);
 				isSplitSection = false;
 			}
 			else

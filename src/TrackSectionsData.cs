@@ -176,11 +176,13 @@ public class TrackSectionsData : MonoBehaviour
 	public TrackSection MatchSection(string sectionName, TrackSection excluded = null)
 	{
 		var sectionList = m_trackSections[sectionName];
-		// Throws on the index below when every instance is in use; the log only comes first.
+		// When every instance is in use, another one is made.
 		var unusedSections = sectionList.Where(section => (section.InUse == false && section != excluded)).ToList();
 		if (unusedSections.Count == 0)
 		{
 			Debug.Log("no matching sections");
+			AddDuplicateSection(sectionName);
+			unusedSections.Add(sectionList[sectionList.Count - 1]);
 		}
 		return unusedSections[0];
 	}
@@ -191,11 +193,9 @@ public class TrackSectionsData : MonoBehaviour
 		// The left section is passed as excluded so that when both sides name the same section
 		// they get different instances.
 		var rightSection = MatchSection(rightSectionName, leftSection);
-		var sectionList = m_trackSections[sectionName];
 		// Nothing marks the chosen left/right in use before this, so the split instance is picked
 		// from what was free at the call.
-		var unusedSections = sectionList.Where(section => (section.InUse == false)).ToList();
-		return CreateAggregateTrackSection(unusedSections[0] as SplitTrackSection, leftSection, rightSection, playerIsOnLeftSection);
+		return CreateAggregateTrackSection(MatchSection(sectionName) as SplitTrackSection, leftSection, rightSection, playerIsOnLeftSection);
 	}
 
 	public bool IsSplitSection(string sectionName)

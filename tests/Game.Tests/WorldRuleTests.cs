@@ -129,6 +129,49 @@ public class WorldRuleTests : IClassFixture<World>
     }
 
     [Fact]
+    public void SectionsInUseAreNotHandedOutAgainAndAnotherIsMadeWhenAllAre()
+    {
+        SpeedController speed = new SpeedController();
+        speed.Reset(20f, 1f, 40f, 0.5f, 6);
+        List<TrackSection> shown = new List<TrackSection>();
+        try
+        {
+            // Full has three instances, the split piece one.
+            for (int i = 0; i < 6; ++i)
+            {
+                TrackSection section = i < 4 ? w.Sections.MatchSection("Full") : (w.Sections.MatchSection("Split", "HalfLeft", "HalfRight", true) as AggregateTrackSection).RootSection;
+                Assert.False(section.InUse);
+                section.Show(Vector3.zero, Quaternion.identity, 1f, 0f, false, speed);
+                shown.Add(section);
+            }
+        }
+        finally
+        {
+            shown.ForEach(section => section.Hide());
+        }
+    }
+
+    [Fact]
+    public void SplitRoutesRepeatTheShorterSidesLastSectionAndAJoinShownAloneAttachesEitherBranch()
+    {
+        TrackSection[] s = new[] { "Split", "Join", "HalfLeft", "HalfRight" }.Select(name => ((GameObject)Resources.Load("TrackSections/" + name)).GetComponent<TrackSection>()).ToArray();
+        TrackSectionSequence fork = new GameObject("Fork").AddComponent<TrackSectionSequence>();
+        fork.Setup(new List<TrackSection> { s[0], s[1] }, new List<TrackSection> { s[2] }, new List<TrackSection> { s[3], s[3], s[3] }, new List<GameObject>(), null, 40f, 0);
+        Assert.Equal(new[] { "SPLIT_START Split HalfLeft HalfRight", "SPLIT  HalfLeft HalfRight", "SPLIT_END Join HalfLeft HalfRight" },
+            fork.Entries.Select(e => e.Type + " " + e.Central + " " + e.Left + " " + e.Right));
+
+        SplitTrackSection join = (SplitTrackSection)w.Sections.MatchSection("Join");
+        Vector3 target = new Vector3(3f, 0f, 5f);
+        bool[] leftAttached = Enumerable.Range(0, 30).Select(i =>
+        {
+            join.OrientateTo(target, Quaternion.identity);
+            return (join.LeftSpline.ControlPoints[0].transform.position - target).magnitude < 0.01f;
+        }).ToArray();
+        Assert.Contains(true, leftAttached);
+        Assert.Contains(false, leftAttached);
+    }
+
+    [Fact]
     public void RushPicksOneStraightSectionBeforeItsGate()
     {
         SpeedController speed = w.Player.Speed;
@@ -235,5 +278,17 @@ public class WorldRuleTests : IClassFixture<World>
         entry.End();
         Assert.Empty(entry.Spawned);
         Assert.DoesNotContain(obstacle, w.Obstacles.ObstaclesData.AquiredObstacles);
+
+        // The layout editor's preview moves an entry of the first row with no delay: on its first update.
+        obstacle.TileLocations.ForEach(location => obstacle.AddTile(location, Vector3.zero));
+        Material material = obstacle.Tiles[0].GetComponent<Renderer>().sharedMaterial;
+        bool moved = false;
+        ObstacleMoveTransition move = new ObstacleMoveTransition(obstacle, material, material, () => moved = true);
+        move.Reset(1f, new Locator(obstacle.gameObject));
+        move.Begin(0f);
+        move.UpdateTransition(Time.deltaTime);
+        // Hiding completes the tiles' moves.
+        obstacle.Hide();
+        Assert.True(moved);
     }
 }
