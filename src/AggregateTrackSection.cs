@@ -45,26 +45,26 @@ public class AggregateTrackSection : TrackSection
     /// </summary>
     public override List<CurvySpline> StartTraversal(CurvySpline preceedingSpline, float playerOffset)
     {
-        List<CurvySpline> xroot = new List<CurvySpline>();
+        List<CurvySpline> splines = new List<CurvySpline>();
         if (m_rootSection.Converging)
 		{
             Vector3 lastControlPoint = preceedingSpline.LastControlPoint().transform.position;
 
-            xroot.Add(CalculateSplineThatStartsClosestTo(lastControlPoint, m_otherSections[0].Spline, m_otherSections[1].Spline));
+            splines.Add(CalculateSplineThatStartsClosestTo(lastControlPoint, m_otherSections[0].Spline, m_otherSections[1].Spline));
             // The offset is 0 here, because on a converging root the offset is not used to pick a
             // branch.
-            xroot.Add(m_rootSection.StartTraversal(xroot[0], 0f)[0]);
+            splines.Add(m_rootSection.StartTraversal(splines[0], 0f)[0]);
         }
 		else
 		{
-            xroot.Add(m_rootSection.StartTraversal(preceedingSpline, playerOffset)[0]);
+            splines.Add(m_rootSection.StartTraversal(preceedingSpline, playerOffset)[0]);
 
-            Vector3 lastControlPoint = xroot[0].LastControlPoint().transform.position;
+            Vector3 lastControlPoint = splines[0].LastControlPoint().transform.position;
 
-            xroot.Add(CalculateSplineThatStartsClosestTo(lastControlPoint, m_otherSections[0].Spline, m_otherSections[1].Spline));
+            splines.Add(CalculateSplineThatStartsClosestTo(lastControlPoint, m_otherSections[0].Spline, m_otherSections[1].Spline));
         }
 
-        return xroot;
+        return splines;
     }
 
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /** 
- * @file InputBuffer.cs
+ * @file InputEntry.cs
  * @brief Individual input item contained in a circular buffer, a group of these enables accurately quantising input over time.
  */
 public class InputEntry {

@@ -72,10 +72,10 @@ public class ObstacleLayoutData : MonoBehaviour
         // Takes the larger of three times the widest full-width layout and eight times the widest
         // half-width layout. Example: 30 single and 12 split gives max(90, 96) = 96, under the
         // limit of 110.
-        int highestSplitNum = (highestSingleObstacleCount * 3 > highestSplitObstacleCount * 8) ? (highestSingleObstacleCount * 3) : (highestSplitObstacleCount * 8);
-        if (highestSplitNum > 110) 
+        int requiredInstances = (highestSingleObstacleCount * 3 > highestSplitObstacleCount * 8) ? (highestSingleObstacleCount * 3) : (highestSplitObstacleCount * 8);
+        if (requiredInstances > 110) 
         {
-            DEBUG.ERROR("Too few obstacle instances.  current max is " + 110 + " but " + highestSplitNum + " required");
+            DEBUG.ERROR("Too few obstacle instances.  current max is " + 110 + " but " + requiredInstances + " required");
             DEBUG.LOG("highest single: " + highestSingleObstacleCount + " highest split: " + highestSplitObstacleCount);
         }
 

@@ -24,7 +24,7 @@ public class ObstacleLayoutEntry : MonoBehaviour
     private SpeedController m_speed;
     private bool m_spawnTimerActive;
     private float m_spawnTimer;
-    private float m_moreInTime;
+    private float m_moveInTime;
 
     public int Index
     {
@@ -96,7 +96,7 @@ public class ObstacleLayoutEntry : MonoBehaviour
         m_spawnTimer = CalculateSpawnTime(sectionTime, delay);
         m_spawnTimerActive = true;
         // The full section time becomes the obstacle's move-in time.
-        m_moreInTime = sectionTime;
+        m_moveInTime = sectionTime;
     }
 
     public void End() 
@@ -135,7 +135,7 @@ public class ObstacleLayoutEntry : MonoBehaviour
             m_spawnTimer -= Time.deltaTime * m_speed.UpToSpeedFactor;
             if (m_spawnTimer <= 0)
             {
-                Spawn(m_obstaclesData, m_section, m_moreInTime, m_spawned, m_index, m_transitionIndex);
+                Spawn(m_obstaclesData, m_section, m_moveInTime, m_spawned, m_index, m_transitionIndex);
                 m_spawnTimerActive = false;
             }
         }

@@ -113,16 +113,16 @@ public class TileController : MonoBehaviour
 	{
 		// Full-physics tiles are used while any are free, then simple ones. The result is still
 		// null when both pools are empty.
-		Tile physicsTileStillInUse = m_physicsTileCache.NumFree > 0 ? m_physicsTileCache.Aquire() : m_simplePhysicsTileCache.Aquire();
-        if (physicsTileStillInUse != null)
+		Tile physicsTile = m_physicsTileCache.NumFree > 0 ? m_physicsTileCache.Aquire() : m_simplePhysicsTileCache.Aquire();
+        if (physicsTile != null)
         {
-            physicsTileStillInUse.MatchPositionRotationTo(toReplace);
+            physicsTile.MatchPositionRotationTo(toReplace);
             // The material is copied from the tile being replaced, so the material argument is not
             // used here.
-            physicsTileStillInUse.GetComponent<Renderer>().sharedMaterial = toReplace.GetComponent<Renderer>().sharedMaterial;
+            physicsTile.GetComponent<Renderer>().sharedMaterial = toReplace.GetComponent<Renderer>().sharedMaterial;
         }
 
-        return physicsTileStillInUse;
+        return physicsTile;
     }
 
     public void Explode(List<Tile> tiles, Transform centre, float propogationSpeed, float power, bool simpleDirection = true)
@@ -186,15 +186,15 @@ public class TileController : MonoBehaviour
     
     private TileCache CreatePhysicsTileCache(GameObject cacheRoot)
     {
-        GameObject trackTile = Resources.Load("ObstacleTile") as GameObject;
-        GameObject tileGameObject = Instantiate(trackTile);
+        GameObject obstacleTile = Resources.Load("ObstacleTile") as GameObject;
+        GameObject tileGameObject = Instantiate(obstacleTile);
         tileGameObject.name = "PhysicsTile";
 
 		PhysicsTile tileToCache = tileGameObject.AddComponent<PhysicsTile>();
 
 		// Devices rated below the iPhone 5 get the smaller full-physics pool.
-		int PHYSICS_TILE_CACHE_SIZE_INCORPORATING_LOW_END_DEVICES = EquivalentDevice.DeviceIsWorseThan (EquivalentDevice.DEVICE.IPHONE5) ? PHYSICS_TILE_CACHE_SIZE_LOW : PHYSICS_TILE_CACHE_SIZE;
-		TileCache cache = new TileCache(tileToCache, cacheRoot, PHYSICS_TILE_CACHE_SIZE_INCORPORATING_LOW_END_DEVICES);
+		int cacheSize = EquivalentDevice.DeviceIsWorseThan (EquivalentDevice.DEVICE.IPHONE5) ? PHYSICS_TILE_CACHE_SIZE_LOW : PHYSICS_TILE_CACHE_SIZE;
+		TileCache cache = new TileCache(tileToCache, cacheRoot, cacheSize);
 
         DestroyImmediate(tileGameObject);
 
@@ -203,8 +203,8 @@ public class TileController : MonoBehaviour
 
     private TileCache CreateSimplePhysicsTileCache(GameObject cacheRoot)
     {
-        GameObject trackTile = Resources.Load("ObstacleTile") as GameObject;
-        GameObject tileGameObject = Instantiate(trackTile);
+        GameObject obstacleTile = Resources.Load("ObstacleTile") as GameObject;
+        GameObject tileGameObject = Instantiate(obstacleTile);
         // Simple physics tiles keep their Rigidbody for motion but never collide. That lets many
         // more of them be active for less cost.
         DestroyImmediate(tileGameObject.GetComponent<Collider>());
@@ -213,8 +213,8 @@ public class TileController : MonoBehaviour
 
         SimplePhysicsTile tileToCache = tileGameObject.AddComponent<SimplePhysicsTile>();
 
-		int PHYSICS_TILE_CACHE_SIZE_INCORPORATING_LOW_END_DEVICES = EquivalentDevice.DeviceIsWorseThan (EquivalentDevice.DEVICE.IPHONE5) ? SIMPLE_PHYSICS_TILE_CACHE_SIZE_LOW : SIMPLE_PHYSICS_TILE_CACHE_SIZE;
-        TileCache cache = new TileCache(tileToCache, cacheRoot, PHYSICS_TILE_CACHE_SIZE_INCORPORATING_LOW_END_DEVICES);
+		int cacheSize = EquivalentDevice.DeviceIsWorseThan (EquivalentDevice.DEVICE.IPHONE5) ? SIMPLE_PHYSICS_TILE_CACHE_SIZE_LOW : SIMPLE_PHYSICS_TILE_CACHE_SIZE;
+        TileCache cache = new TileCache(tileToCache, cacheRoot, cacheSize);
 		DestroyImmediate(tileGameObject);
 		
         return cache;

@@ -176,11 +176,11 @@ public class TrackSectionPicker : MonoBehaviour
 	private void RefreshPreviousSequences(TrackSectionSequence lastSequence = null)
 	{
 		List<TrackSectionSequence> finishedSequences = new List<TrackSectionSequence>();
-		foreach (TrackSectionSequence lastSequenceOnceRemoved in m_previousStillActiveSequences)
+		foreach (TrackSectionSequence previousSequence in m_previousStillActiveSequences)
 		{
-			if (!lastSequenceOnceRemoved.Running)
+			if (!previousSequence.Running)
 			{
-				finishedSequences.Add(lastSequenceOnceRemoved);
+				finishedSequences.Add(previousSequence);
 			}
 		}
 		
