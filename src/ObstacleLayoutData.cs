@@ -73,9 +73,9 @@ public class ObstacleLayoutData : MonoBehaviour
         // half-width layout. Example: 30 single and 12 split gives max(90, 96) = 96, under the
         // limit of 110.
         int requiredInstances = (highestSingleObstacleCount * 3 > highestSplitObstacleCount * 8) ? (highestSingleObstacleCount * 3) : (highestSplitObstacleCount * 8);
-        if (requiredInstances > 110) 
+        if (requiredInstances > ObstaclesData.NUM_OBSTACLE_INSTANCES) 
         {
-            DEBUG.ERROR("Too few obstacle instances.  current max is " + 110 + " but " + requiredInstances + " required");
+            DEBUG.ERROR("Too few obstacle instances.  current max is " + ObstaclesData.NUM_OBSTACLE_INSTANCES + " but " + requiredInstances + " required");
             DEBUG.LOG("highest single: " + highestSingleObstacleCount + " highest split: " + highestSplitObstacleCount);
         }
 

@@ -116,7 +116,7 @@ public class ObstacleLayoutEditorEntry : MonoBehaviour
 
     public void RestartTransition()
     {
-        if (TransitionIndex != -1)
+        if (TransitionIndex != ObstacleLayoutEntry.INVALID_INDEX)
         {
             // Reschedules itself, so the preview replays every 4.5 seconds while a transition
             // index is set.
@@ -139,7 +139,7 @@ public class ObstacleLayoutEditorEntry : MonoBehaviour
         // Spreads row delays evenly over 0 to 1. Example: a track 11 tiles long gives 0.1 per row,
         // so row 5 waits 0.5.
         float unitDelay = (1.0f/(TrackData.TrackLengthInTiles - 1)) * section.RowIndexOf(tile);
-        SetUp(section, section.IndexOf(tile), -1, obstacleName, unitDelay, obstacleTile, tileController);
+        SetUp(section, section.IndexOf(tile), ObstacleLayoutEntry.INVALID_INDEX, obstacleName, unitDelay, obstacleTile, tileController);
     }
 
     public void SetUp(EditorTrackSection section, int index, int transitionIndex, string obstacleName, float unitdelay, 
@@ -178,7 +178,7 @@ public class ObstacleLayoutEditorEntry : MonoBehaviour
 
     public void DrawTransition()
     {
-        if (Entry.TransitionIndex != -1)
+        if (Entry.TransitionIndex != ObstacleLayoutEntry.INVALID_INDEX)
         {
             Locator fromLocator = m_section.Location(Entry.TransitionIndex);
             Vector3 from = Obstacle.transform.position;
@@ -189,7 +189,7 @@ public class ObstacleLayoutEditorEntry : MonoBehaviour
 
     public void PositionAtTransitionTarget()
     {
-        if (Entry.TransitionIndex != -1)
+        if (Entry.TransitionIndex != ObstacleLayoutEntry.INVALID_INDEX)
         {
             PositionObstacle(Obstacle, m_section, TransitionIndex);
         }

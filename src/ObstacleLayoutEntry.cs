@@ -179,8 +179,8 @@ public class ObstacleLayoutEntry : MonoBehaviour
 
     private void ObstacleBegin(Obstacle obstacle, TrackTiles tiles, float moveInTime, int index, int transitionIndex)
     {
-        // -1 means a static obstacle; any other index makes it move to that tile.
-        if (transitionIndex == -1)
+        // INVALID_INDEX means a static obstacle; any other index makes it move to that tile.
+        if (transitionIndex == INVALID_INDEX)
         {
             obstacle.Begin(moveInTime, tiles.ObstacleLocation(index));
         }

@@ -61,7 +61,7 @@ public class TileController : MonoBehaviour
     /////////////////////////////////////
     #region Tile Cache Management
     /////////////////////////////////////
-    public RenderTile AquireRenderTile(Locator defaultLocation, Vector3 defaultOffset, Material material, bool recycledTilesMaterialMatch = false, float minShownTime = -1f)
+    public RenderTile AquireRenderTile(Locator defaultLocation, Vector3 defaultOffset, Material material, bool recycledTilesMaterialMatch = false, float minShownTime = TileCache.DONT_CARE)
     {
         // Positions the render tile at its locator first. The offset is added after that, so it
         // shifts the tile away from the located spot.

@@ -31,11 +31,11 @@ public class TrackSectionSequencesData : MonoBehaviour
 		m_sequences = LoadSequences(trackSectionsData, tileController, parent);
 		// A second instance of the first sequence lets ChooseFirstSequence hand out a copy while
 		// the other one is still visible.
-		var firstDupe = CreateSequence(m_sequences[SPECIAL_SEQEUNCE_NAMES[0]].gameObject, trackSectionsData, tileController, parent);
-		m_sequences.Add(SPECIAL_SEQEUNCE_NAMES[1], firstDupe);
+		var firstDupe = CreateSequence(m_sequences[SPECIAL_SEQEUNCE_NAMES[(int)SPECIAL_SEQUENCE.FIRST]].gameObject, trackSectionsData, tileController, parent);
+		m_sequences.Add(SPECIAL_SEQEUNCE_NAMES[(int)SPECIAL_SEQUENCE.FIRST_DUPE], firstDupe);
 		// Runs after both copies exist so the extra section instances cover the first sequence
 		// being laid twice.
-		AddAdditionalTrackSectionDuplicates(trackSectionsData, m_sequences[SPECIAL_SEQEUNCE_NAMES[0]]);
+		AddAdditionalTrackSectionDuplicates(trackSectionsData, m_sequences[SPECIAL_SEQEUNCE_NAMES[(int)SPECIAL_SEQUENCE.FIRST]]);
 		// Must come last: it moves the special names out of m_sequences, so random choice never
 		// returns them.
 		m_specialSequences = CreateSpecialSequences(m_sequences);
