@@ -24,9 +24,7 @@ public class GameServices_Amazon : IGameServices
 	public void Initialise(LeaderboardBase[] leaderBoardData, AchievementBase[] achievementData, Action onSignedIn, Action onSignInFailed, Action onSignedOut)
 	{
 		// The GameObject only hosts GameCircleManager and is never kept or destroyed here.
-		var x = new GameObject();
-		
-		x.AddComponent<GameCircleManager>();
+		new GameObject().AddComponent<GameCircleManager>();
 		
 		SA_AmazonGameCircleManager.instance.OnInitializeResult		+= OnInitializeResult;
 		SA_AmazonGameCircleManager.instance.OnSubmitLeaderboardReceived		+= OnSubmitLeaderboardReceived;

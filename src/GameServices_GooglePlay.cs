@@ -261,8 +261,7 @@ public class GameServices_GooglePlay : IGameServices
 				}
 				else if(leaderboard is Leaderboard<float>)
 				{
-					float convertedScore = currentPlayerScore.score / 100f;
-					(leaderboard as Leaderboard<float>).Refresh((float)convertedScore);
+					(leaderboard as Leaderboard<float>).Refresh(currentPlayerScore.score / 100f);
 				}
 			}
 		}

@@ -225,8 +225,7 @@ public class MainController : MonoBehaviour
 
     private void LoadAndInstancePrefab(string path)
     {
-        Object o = Resources.Load(path);
-        Instantiate(o);
+        Instantiate(Resources.Load(path));
     }
 
     private void CycleLanguage()

@@ -95,7 +95,7 @@ public class Obstacle: MonoBehaviour
 
         // Begin the spawn animation.
         (m_transitions[SPAWN_TRANSITION_IDX] as ObstacleSpawnTransition).Reset(moveTime);
-        (m_transitions[SPAWN_TRANSITION_IDX] as ObstacleSpawnTransition).Begin(0);
+        m_transitions[SPAWN_TRANSITION_IDX].Begin(0);
         m_currentTransition = SPAWN_TRANSITION_IDX;
         m_exploded = false;
     }
@@ -184,7 +184,7 @@ public class Obstacle: MonoBehaviour
             // If we're in the middle of a transition, and there's another one, and it's enabled, we move on. Otherwise we finish.
             if ((++m_currentTransition) < m_transitions.Count && (m_transitions[m_currentTransition] as ObstacleMoveTransition).Enabled)
             {
-                (m_transitions[m_currentTransition] as ObstacleMoveTransition).Begin(m_moveDelay);
+                m_transitions[m_currentTransition].Begin(m_moveDelay);
             }
             else
             {

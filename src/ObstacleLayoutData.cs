@@ -45,8 +45,7 @@ public class ObstacleLayoutData : MonoBehaviour
     public ObstacleLayout Pick(string name)
     {
         // Returns only an idle instance; null when all copies are running or the name is unknown.
-        ObstacleLayout found = m_layouts.Find(layout => { return layout.gameObject.PreClonedName() == name && layout.Running == false; });
-        return found;
+        return m_layouts.Find(layout => { return layout.gameObject.PreClonedName() == name && layout.Running == false; });
     }
 
     private List<ObstacleLayout> Load(ObstaclesData obstaclesData, GameObject parent) 

@@ -120,7 +120,7 @@ public class ObstacleLayoutEditorEntry : MonoBehaviour
         {
             // Reschedules itself, so the preview replays every 4.5 seconds while a transition
             // index is set.
-            m_transitionRestartTimer.Reset(RESTART_DELAY, false, true, new System.Action(RestartTransition));
+            m_transitionRestartTimer.Reset(RESTART_DELAY, false, true, RestartTransition);
             m_transitionRestartTimer.StartTimer();
 
             RepositionObstacle();

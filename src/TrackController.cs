@@ -376,7 +376,7 @@ public class TrackController : MonoBehaviour
 		{
 			// A gap lying to the right of the old spline's end moves the offset left, so the
 			// player stays at the same point in world space.
-			bool reductionShouldBeNegative = (Vector3.Dot (distanceBetweenSplinePositions, oldSplineEndRight) > 0) ? true : false;
+			bool reductionShouldBeNegative = Vector3.Dot (distanceBetweenSplinePositions, oldSplineEndRight) > 0;
 			m_currentPlayerOffset = reductionShouldBeNegative ? (m_currentPlayerOffset - absoluteReductionBasedOnSplineDistance) : (m_currentPlayerOffset + absoluteReductionBasedOnSplineDistance);
 		}
 	}

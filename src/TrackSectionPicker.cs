@@ -164,9 +164,7 @@ public class TrackSectionPicker : MonoBehaviour
 			m_currentSequence.Begin(attachTo.position, attachTo.rotation, speed);
 		}
 		
-		TrackSection nextSection = m_currentSequence.NextSection();
-		
-		return nextSection;
+		return m_currentSequence.NextSection();
 	}
 
 	/// <summary>

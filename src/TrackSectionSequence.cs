@@ -238,7 +238,7 @@ public class TrackSectionSequence : MonoBehaviour
 		{
 			foreach (GameObject ornament in m_ornaments)
 			{
-				(ornament.GetComponent<TrackTower>() as TrackTower).Initialise (tileTemplate, tileController);
+				ornament.GetComponent<TrackTower>().Initialise (tileTemplate, tileController);
 			}
 		}
 	}

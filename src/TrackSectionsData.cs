@@ -42,7 +42,7 @@ public class TrackSectionsData : MonoBehaviour
 		var usedSectionNames = ExtractUsedSectionNames(m_trackSectionSequenceTemplates);
         m_trackSectionTemplates = LoadSectionTemplates(usedSectionNames);
         
-        m_trackTile = (GameObject)GameObject.Instantiate(trackTileTemplate);
+        m_trackTile = GameObject.Instantiate(trackTileTemplate);
         // The collider is removed so the shared tile template has none.
         GameObject.DestroyImmediate(m_trackTile.GetComponent<Collider>());
         
@@ -200,8 +200,7 @@ public class TrackSectionsData : MonoBehaviour
 
 	public bool IsSplitSection(string sectionName)
 	{
-		var section1 = m_trackSections[sectionName][0];
-		return section1 is SplitTrackSection;
+		return m_trackSections[sectionName][0] is SplitTrackSection;
 	}
 
 	public bool IsGapSection(string sectionName)
